@@ -1137,6 +1137,8 @@ public class FastControls : MonoBehaviour
 				b.RemoveEventHandlers();
 			}
 		}
+		
+		RemoveTouchEventHandlers();
 	}
 	
 	public void RemoveEventHandlersForObject( object obj )
