@@ -47,6 +47,17 @@ namespace FastControlsTests
 			}
 		}
 
+		// Plays the scene with two recorders subscribed to the button, the stick and free touches
+		static List<string> KeptAndRemoved( Scene scene, out Recorder removed )
+		{
+			scene.Play();
+			List<string> calls = new List<string>();
+			new Recorder{ name = "kept", calls = calls }.Subscribe( scene );
+			removed = new Recorder{ name = "removed", calls = calls };
+			removed.Subscribe( scene );
+			return calls;
+		}
+
 		static GameObject Target( out Listener listener )
 		{
 			GameObject target = new GameObject();
@@ -93,12 +104,8 @@ namespace FastControlsTests
 		public void HandlersAreRemovedForOneObjectOrAll()
 		{
 			using Scene scene = new Scene();
-			scene.Play();
-			List<string> calls = new List<string>();
-			Recorder kept = new Recorder{ name = "kept", calls = calls };
-			Recorder removed = new Recorder{ name = "removed", calls = calls };
-			kept.Subscribe( scene );
-			removed.Subscribe( scene );
+			Recorder removed;
+			List<string> calls = KeptAndRemoved( scene, out removed );
 
 			FastControls.RemoveAllEventHandlersForObject( removed );
 			PressAll( scene );
@@ -114,12 +121,8 @@ namespace FastControlsTests
 		public void InstanceRemovesHandlersForAnObjectOrAllOfItsOwn()
 		{
 			using Scene scene = new Scene();
-			scene.Play();
-			List<string> calls = new List<string>();
-			Recorder kept = new Recorder{ name = "kept", calls = calls };
-			Recorder removed = new Recorder{ name = "removed", calls = calls };
-			kept.Subscribe( scene );
-			removed.Subscribe( scene );
+			Recorder removed;
+			List<string> calls = KeptAndRemoved( scene, out removed );
 
 			scene.controls.RemoveEventHandlersForObject( removed );
 			PressAll( scene );
