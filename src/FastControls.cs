@@ -508,7 +508,9 @@ public class FastControls : MonoBehaviour
 						for( int i=0; i<mThumbSticks.Length; i++ ) {
 							
 							mThumbSticks[i].backgroundAtlasSourceIndex = GetIndexByName (mAtlas, mThumbSticks[i].backgroundAtlasSourceName);
+							mThumbSticks[i].highlightBackgroundAtlasSourceIndex = GetIndexByName (mAtlas, mThumbSticks[i].highlightBackgroundAtlasSourceName);
 							mThumbSticks[i].thumbStickAtlasSourceIndex = GetIndexByName (mAtlas, mThumbSticks[i].thumbStickAtlasSourceName);
+							mThumbSticks[i].highlightThumbStickAtlasSourceIndex = GetIndexByName (mAtlas, mThumbSticks[i].highlightThumbStickAtlasSourceName);
 							
 							UpdateThumbStickAtlasSourceAndVisibility( i );
 						}
@@ -518,7 +520,9 @@ public class FastControls : MonoBehaviour
 						for( int i=0; i<mButtons.Length; i++ ) {
 							
 							mButtons[i].backgroundAtlasSourceIndex = GetIndexByName (mAtlas, mButtons[i].backgroundAtlasSourceName);
+							mButtons[i].highlightBackgroundAtlasSourceIndex = GetIndexByName (mAtlas, mButtons[i].highlightBackgroundAtlasSourceName);
 							mButtons[i].iconAtlasSourceIndex = GetIndexByName (mAtlas, mButtons[i].iconAtlasSourceName);
+							mButtons[i].highlightIconAtlasSourceIndex = GetIndexByName (mAtlas, mButtons[i].highlightIconAtlasSourceName);
 							
 							UpdateButtonAtlasSourceAndVisibility( i );
 						}

@@ -10,6 +10,12 @@ namespace FastControlsTests
 			return new FastControls.AtlasOption{ atlas = atlas, scale = scale };
 		}
 
+		static (int, int, int, int) HighlightIndices( Scene scene )
+		{
+			return ( scene.stick.highlightBackgroundAtlasSourceIndex, scene.stick.highlightThumbStickAtlasSourceIndex,
+				scene.button.highlightBackgroundAtlasSourceIndex, scene.button.highlightIconAtlasSourceIndex );
+		}
+
 		[Fact]
 		public void ScaleChoosesTheAtlasAndResolvesNamesAgain()
 		{
@@ -18,16 +24,22 @@ namespace FastControlsTests
 			FastControlsAtlasBase large = Scene.MakeAtlas( "StickBackground", "ButtonBackground", "Stick", "ButtonIcon" );
 			scene.controls.atlasOptions = new[]{ Option( large, 1.0f ), Option( small, 0.5f ) };
 			scene.controls.scalingType = FastControls.ScalingType.AutomaticScaling;
+			scene.stick.highlightBackgroundAtlasSourceName = "ButtonIcon";
+			scene.stick.highlightThumbStickAtlasSourceName = "Stick";
+			scene.button.highlightBackgroundAtlasSourceName = "StickBackground";
+			scene.button.highlightIconAtlasSourceName = "ButtonBackground";
 			scene.Play();
 			scene.Frame();
 			Assert.Same( large, scene.controls.atlas );
 			Assert.Equal( 0, scene.stick.backgroundAtlasSourceIndex );
+			Assert.Equal( ( 3, 2, 0, 1 ), HighlightIndices( scene ) );
 			Assert.Equal( new Rect( 45, 45, 180, 180 ), Scene.Drawn( Scene.StickBackground ) );
 
 			scene.controls.automaticScalingForcePixelPerfect = true;
 			scene.Frame();
 			Assert.Same( small, scene.controls.atlas );
 			Assert.Equal( 1, scene.stick.backgroundAtlasSourceIndex );
+			Assert.Equal( ( 2, 0, 1, 3 ), HighlightIndices( scene ) );
 			Assert.Equal( new Rect( 32, 32, 128, 128 ), Scene.Drawn( Scene.StickBackground ) );
 
 			scene.controls.scalingType = FastControls.ScalingType.ManualScaling;
