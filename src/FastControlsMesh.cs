@@ -83,12 +83,12 @@ class FastControlsMesh
 	{
 		int vertexIndex = index * 4;
 		int i0 = vertexIndex;
-		int i1 = vertexIndex + 2;
-		int i2 = vertexIndex + 3;
-		// X comes from vertices 0 and 2, y from vertices 3 and 1; e.g. left 10, right 30, top 20,
+		int i2 = vertexIndex + 2;
+		int i3 = vertexIndex + 3;
+		// X comes from vertices 0 and 2, y from vertices 3 and 2; e.g. left 10, right 30, top 20,
 		// bottom 60 gives a center of (20, 40).
-		center.x = ( mVertices[ i0 ].x + mVertices[ i1 ].x ) / 2.0f;
-		center.y = ( mVertices[ i2 ].y + mVertices[ i1 ].y ) / 2.0f;
+		center.x = ( mVertices[ i0 ].x + mVertices[ i2 ].x ) / 2.0f;
+		center.y = ( mVertices[ i3 ].y + mVertices[ i2 ].y ) / 2.0f;
 	}
 
 	public void MoveSpriteVertices( int index, ref Vector2 deltaMovement )
