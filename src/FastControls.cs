@@ -920,11 +920,11 @@ public class FastControls : MonoBehaviour
 			}
 			
 			// Initialize mesh
-			int thumbStickTotalVertices = mThumbSticks.Length * 2;
-			int buttonTotalVertices = mButtons.Length * 2;
-			int totalVertices = thumbStickTotalVertices + buttonTotalVertices;
+			int thumbStickTotalSprites = mThumbSticks.Length * 2;
+			int buttonTotalSprites = mButtons.Length * 2;
+			int totalSprites = thumbStickTotalSprites + buttonTotalSprites;
 			
-			mFastControlsMesh = new FastControlsMesh( totalVertices );
+			mFastControlsMesh = new FastControlsMesh( totalSprites );
 			
 			// Prepare palette/material for renderer
 			if( shader != null ){
