@@ -1747,23 +1747,23 @@ public class FastControls : MonoBehaviour
 				if( mTouchedControls.TryGetValue( touchId, out touchControlRef ) && touchControlRef != null && touchControlRef.touchControl != null ){
 					
 					if( touchControlRef.touchControl.GetType() == typeof( Button ) ){
-						FastControls parent = ((Button)touchControlRef.touchControl).parent;
+						FastControls parent = touchControlRef.touchControl.parent;
 						
 						// The stored touch id must still match. If EndAllTouches or a later press
 						// has already reset the control, a stale end phase must not release it a
 						// second time.
-						if( parent.mButtons[ ((Button)touchControlRef.touchControl).iteratorIndex ].mPreviousEventArgs.mTouchId == touchId ){
+						if( parent.mButtons[ touchControlRef.touchControl.iteratorIndex ].mPreviousEventArgs.mTouchId == touchId ){
 							// Up-inside is decided with the same hit test as the press, including
 							// the extended hit margins.
 							bool upInside = touchControlRef.touchControl.HitTest( ref position );
-							parent.ButtonUp( ((Button)touchControlRef.touchControl).iteratorIndex, touchId, ref position, upInside );
+							parent.ButtonUp( touchControlRef.touchControl.iteratorIndex, touchId, ref position, upInside );
 						}
 						
 					} else if( touchControlRef.touchControl.GetType() == typeof( ThumbStick ) ){
-						FastControls parent = ((ThumbStick)touchControlRef.touchControl).parent;
+						FastControls parent = touchControlRef.touchControl.parent;
 						
-						if( parent.mThumbSticks[ ((ThumbStick)touchControlRef.touchControl).iteratorIndex ].mPreviousEventArgs.mTouchId == touchId ){
-							parent.ThumbStickUp( ((ThumbStick)touchControlRef.touchControl).iteratorIndex, touchId, ref position );
+						if( parent.mThumbSticks[ touchControlRef.touchControl.iteratorIndex ].mPreviousEventArgs.mTouchId == touchId ){
+							parent.ThumbStickUp( touchControlRef.touchControl.iteratorIndex, touchId, ref position );
 						}
 					}
 				}
@@ -1783,14 +1783,14 @@ public class FastControls : MonoBehaviour
 				if( mTouchedControls.TryGetValue( touchId, out touchControlRef ) && touchControlRef != null && touchControlRef.touchControl != null ){
 					
 					if( touchControlRef.touchControl.GetType() == typeof( Button ) ){
-						FastControls parent = ((Button)touchControlRef.touchControl).parent;
+						FastControls parent = touchControlRef.touchControl.parent;
 						
-						parent.ButtonMoved( ((Button)touchControlRef.touchControl).iteratorIndex, ref position, ref deltaPosition );
+						parent.ButtonMoved( touchControlRef.touchControl.iteratorIndex, ref position, ref deltaPosition );
 						
 					} else if( touchControlRef.touchControl.GetType() == typeof( ThumbStick ) ){
 						
-						FastControls parent = ((ThumbStick)touchControlRef.touchControl).parent;
-						parent.ThumbStickDragged( ((ThumbStick)touchControlRef.touchControl).iteratorIndex, touchId, ref position, ref deltaPosition );
+						FastControls parent = touchControlRef.touchControl.parent;
+						parent.ThumbStickDragged( touchControlRef.touchControl.iteratorIndex, touchId, ref position, ref deltaPosition );
 					}
 				}
 			}
